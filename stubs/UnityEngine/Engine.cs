@@ -19,6 +19,7 @@ namespace UnityEngine
             Physics.touching.Clear();
             Input.held.Clear();
             Input.was.Clear();
+            Input.mouseX = Input.mouseY = 0;
         }
 
         // Marks a GameObject as a prefab asset: outside the scene, only for Instantiate.
