@@ -99,7 +99,6 @@ namespace UnityEngine
         internal Transform p;
         internal List<Transform> kids = new List<Transform>();
 
-        public Transform parent => p;
         public int childCount => kids.Count;
         public Transform GetChild(int index) => kids[index];
         public Transform Find(string name) => kids.FirstOrDefault(k => k.name == name);
