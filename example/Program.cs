@@ -115,8 +115,9 @@ public static class Program
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) continue;
             Scene.Hold(words.Skip(1).ToArray());
-            Scene.Run(int.Parse(words[0]));
-            frames += int.Parse(words[0]);
+            int count = int.Parse(words[0]);
+            Scene.Run(count);
+            frames += count;
             Console.WriteLine($"== {line} (frame {frames})\n{Scene.Report(p)}");
         }
     }

@@ -39,7 +39,7 @@ namespace UnityEngine
             foreach (MonoBehaviour b in Scripts(true)) Send(b, "Update");
             foreach (AudioSource a in Live<AudioSource>())
                 if (a.isPlaying) a.time += Time.deltaTime;
-            foreach (GameObject g in doomed.OfType<GameObject>().ToList()) Kill(g);
+            foreach (GameObject g in doomed.OfType<GameObject>()) Kill(g);
             doomed.Clear();
             Input.was = new HashSet<string>(Input.held);
         }
