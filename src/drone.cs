@@ -89,9 +89,9 @@ public class drone : MonoBehaviour
         }
 
         float angularVelocity = rb.angularVelocity.magnitude;
-        // Quaternion y is used as an angle here, so yaw stays near zero. The cos/sin mixes below
-        // are close to a plain copy of x and z.
-        float yaw = transform.rotation.y / 180 * Mathf.PI;
+        // The mixes below turn the offset, velocity and angular velocity by the yaw into the
+        // drone's frame: x along its right, y along its forward.
+        float yaw = transform.eulerAngles.y / 180 * Mathf.PI;
 
 
         Vector3 towards = target.position - transform.position;
@@ -104,11 +104,11 @@ public class drone : MonoBehaviour
 
         Vector2 flatTowards = new Vector2(towards.x, towards.z);
 
-        Vector2 forwardTowards = new Vector2(Mathf.Cos(yaw) * flatTowards.x + Mathf.Sin(yaw) * flatTowards.y, Mathf.Cos(yaw) * flatTowards.y + Mathf.Sin(yaw) * flatTowards.x);
+        Vector2 forwardTowards = new Vector2(Mathf.Cos(yaw) * flatTowards.x - Mathf.Sin(yaw) * flatTowards.y, Mathf.Cos(yaw) * flatTowards.y + Mathf.Sin(yaw) * flatTowards.x);
 
-        Vector2 forwardVel = new Vector2(Mathf.Cos(yaw) * vel.x + Mathf.Sin(yaw) * vel.z, Mathf.Cos(yaw) * vel.z + Mathf.Sin(yaw) * vel.x);
+        Vector2 forwardVel = new Vector2(Mathf.Cos(yaw) * vel.x - Mathf.Sin(yaw) * vel.z, Mathf.Cos(yaw) * vel.z + Mathf.Sin(yaw) * vel.x);
 
-        Vector2 forwardAngVel = new Vector2(Mathf.Cos(yaw) * angVel.x + Mathf.Sin(yaw) * angVel.y, Mathf.Cos(yaw) * angVel.y + Mathf.Sin(yaw) * angVel.x);
+        Vector2 forwardAngVel = new Vector2(Mathf.Cos(yaw) * angVel.x - Mathf.Sin(yaw) * angVel.y, Mathf.Cos(yaw) * angVel.y + Mathf.Sin(yaw) * angVel.x);
 
 
         // The ray starts one unit below the centre along local down. dist stays 9999 when nothing

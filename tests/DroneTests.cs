@@ -38,7 +38,13 @@ public class DroneTests
         drone d = Start("Drone 1", 0.5f, 2.2f, 0);
         d.GetComponent<AudioSource>().time = 8.99f;
         Look.Drone("Drone 2").thrust = 0;
+        // Turned 45 degrees and flying along its forward, with the player ahead and to its left, a
+        // drone brakes and leans left: front rotors above back ones, right ones above left ones.
+        drone turned = Start("Drone 3", -20, 50, -60);
+        turned.transform.rotation = Quaternion.Euler(0, 45, 0);
+        turned.GetComponent<Rigidbody>().velocity = new Vector3(7, 0, 7);
         Scene.Run(2);
+        Assert.True(turned.flT > turned.blT && turned.frT > turned.flT);
         Assert.Equal(0, d.frT + d.flT + d.brT + d.blT);
         Assert.InRange(d.GetComponent<AudioSource>().time, 4, 4.1f);
         Assert.Equal("Player", Look.Drone("Other Drone 2").target.name);

@@ -69,6 +69,8 @@ namespace UnityEngine
         public static float Sqrt(float f) => System.MathF.Sqrt(f);
         public static float Sin(float f) => System.MathF.Sin(f);
         public static float Cos(float f) => System.MathF.Cos(f);
+        public static float Asin(float f) => System.MathF.Asin(f);
+        public static float Atan2(float y, float x) => System.MathF.Atan2(y, x);
         public static float Abs(float f) => System.MathF.Abs(f);
         public static float Min(float a, float b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;

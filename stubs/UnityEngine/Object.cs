@@ -120,6 +120,10 @@ namespace UnityEngine
         public Vector3 right => rotation * Vector3.right;
         public Vector3 forward => rotation * Vector3.forward;
 
+        // Degrees from 0 to 360, in the order of Quaternion.Euler.
+        public Vector3 eulerAngles => new Vector3(Degrees(Mathf.Asin(-forward.y)), Degrees(Mathf.Atan2(forward.x, forward.z)), Degrees(Mathf.Atan2(right.y, up.y)));
+        static float Degrees(float radians) => (radians / Mathf.Deg2Rad + 360) % 360;
+
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers.x, eulers.y, eulers.z);
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
