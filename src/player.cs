@@ -35,6 +35,16 @@ public class player : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        // Mouse look is read every frame, so each frame's mouse delta is applied once.
+        float mouseX = Input.GetAxis("Mouse X") * sensitivity * Time.deltaTime;
+        float mouseY = -Input.GetAxis("Mouse Y") * sensitivity * Time.deltaTime;
+        xrot += mouseY;
+        // Pitch is held between straight up and straight down so the camera cannot flip over.
+        xrot = Mathf.Clamp(xrot, -90, 90);
+
+        cam.localRotation = Quaternion.Euler(xrot, 0, 0);
+        transform.Rotate(Vector3.up * mouseX);
+
         if (tg > 0)
         {
             rb.drag = groundDrag;
@@ -65,17 +75,6 @@ public class player : MonoBehaviour
     {
         
 
-
-        // Mouse look is read in FixedUpdate and scaled by the fixed delta time, so sensitivity is
-        // tied to the physics rate.
-        float mouseX = Input.GetAxis("Mouse X") * sensitivity * Time.deltaTime;
-        float mouseY = -Input.GetAxis("Mouse Y") * sensitivity * Time.deltaTime;
-        xrot += mouseY;
-        // Pitch is held between straight up and straight down so the camera cannot flip over.
-        xrot = Mathf.Clamp(xrot, -90, 90);
-
-        cam.localRotation = Quaternion.Euler(xrot, 0, 0);
-        transform.Rotate(Vector3.up * mouseX);
 
         Vector3 toAdd = new Vector3();
         if (Input.GetKey("w"))
