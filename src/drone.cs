@@ -29,7 +29,7 @@ public class drone : MonoBehaviour
 
     AudioSource audio;
 
-    float lb;
+    float fireTimer;
 
     // Start is called before the first frame update
     void Start()
@@ -60,10 +60,10 @@ public class drone : MonoBehaviour
             target = GameObject.Find("Player").transform;
         }
 
-        lb += Time.deltaTime;
-        // The shared timer lb gates fire: drones named "Other" fire at most every 0.5 s within 20
+        fireTimer += Time.deltaTime;
+        // The shared fireTimer gates fire: drones named "Other" fire at most every 0.5 s within 20
         // units, "Giga" every 0.2 s within 30 units. Names without either word never fire.
-        if (name.Contains("Other") && lb >= 0.5f)
+        if (name.Contains("Other") && fireTimer >= 0.5f)
         {
             if ((transform.position - target.position).magnitude < 20)
             {
@@ -73,10 +73,10 @@ public class drone : MonoBehaviour
                 // drone's own collider.
                 bul.transform.position = transform.position + 1.5f * (target.position - transform.position).normalized;
                 bul.GetComponent<Rigidbody>().velocity = (target.position - transform.position).normalized * 50;
-                lb = 0;
+                fireTimer = 0;
             }
         }
-        if(name.Contains("Giga") && lb >= 0.2f)
+        if(name.Contains("Giga") && fireTimer >= 0.2f)
         {
             if ((transform.position - target.position).magnitude < 30)
             {
@@ -84,7 +84,7 @@ public class drone : MonoBehaviour
                 bul.transform.SetParent(GameObject.Find("Spawner").transform);
                 bul.transform.position = transform.position + 1.5f * (target.position - transform.position).normalized;
                 bul.GetComponent<Rigidbody>().velocity = (target.position - transform.position).normalized * 50;
-                lb = 0;
+                fireTimer = 0;
             }
         }
 
@@ -118,13 +118,13 @@ public class drone : MonoBehaviour
 
         float spd = flatTowards.magnitude/5f;
 
-        bool ok = false;
+        bool targetBelow = false;
         for (int i = 0; i < hits.Length; i++)
         {
             dist = Mathf.Min(dist, hits[i].distance);
             if (hits[i].transform == target)
             {
-                ok = true;
+                targetBelow = true;
                 // Setting i to the length ends the loop once the target is under the drone. Hits
                 // later in the array are then left out of dist.
                 i = hits.Length;
@@ -134,8 +134,8 @@ public class drone : MonoBehaviour
         // t is the base throttle. With the default thrust of 25 it is 0.75, or 0.5 when the drone
         // is above the target and may sink.
         float t = 18.75f / thrust;
-        float tiValue = 2f;
-        float topTiValue = 1 / 4f;
+        float lowSideFactor = 2f;
+        float highSideFactor = 1 / 4f;
 
 
         float xt = 0.03f * Mathf.Min( Mathf.Max(1,spd),1.5f);
@@ -144,7 +144,7 @@ public class drone : MonoBehaviour
 
         if (altitude > target.position.y - 1)
         {
-            if ((dist > 1 || ((flatTowards.magnitude < 2 && dist > 1) || ok)))
+            if ((dist > 1 || ((flatTowards.magnitude < 2 && dist > 1) || targetBelow)))
             {
                 t = 12.5f / thrust;
 
@@ -169,7 +169,7 @@ public class drone : MonoBehaviour
         // speed. For example, falling at 5 units/s gives 3 units. It is negative while rising.
         if (dist < -15 / rb.velocity.y)
         {
-            if (!((flatTowards.magnitude < 2 && dist > 1) || ok))
+            if (!((flatTowards.magnitude < 2 && dist > 1) || targetBelow))
             {
                 t *= 2f;
             }
@@ -219,38 +219,38 @@ public class drone : MonoBehaviour
         // 0.25x.
         if (transform.rotation.x < xt-0.1f*forwardAngVel.x)
         {
-            blT *= tiValue;
-            brT *= tiValue;
+            blT *= lowSideFactor;
+            brT *= lowSideFactor;
 
-            flT *= topTiValue;
-            frT *= topTiValue;
+            flT *= highSideFactor;
+            frT *= highSideFactor;
         }
         else
         {
-            flT *= tiValue;
-            frT *= tiValue;
+            flT *= lowSideFactor;
+            frT *= lowSideFactor;
 
-            blT *= topTiValue;
-            brT *= topTiValue;
+            blT *= highSideFactor;
+            brT *= highSideFactor;
         }
 
         if (transform.rotation.z < zt - 0.1f * forwardAngVel.y)
         {
-            blT *= topTiValue;
-            brT *= tiValue;
+            blT *= highSideFactor;
+            brT *= lowSideFactor;
 
 
-            flT *= topTiValue;
-            frT *= tiValue;
+            flT *= highSideFactor;
+            frT *= lowSideFactor;
         }
         else
         {
-            brT *= topTiValue;
-            blT *= tiValue;
+            brT *= highSideFactor;
+            blT *= lowSideFactor;
 
 
-            frT *= topTiValue;
-            flT *= tiValue;
+            frT *= highSideFactor;
+            flT *= lowSideFactor;
         }
 
         // Within 2 units horizontally and less than 0.4 units above or up to 1.5 below the target,
