@@ -12,7 +12,6 @@ public class drone : MonoBehaviour
     public float altitude;
 
 
-    Vector3 gyro;
 
     Rigidbody rb;
 
@@ -144,7 +143,7 @@ public class drone : MonoBehaviour
 
         if (altitude > target.position.y - 1)
         {
-            if ((dist > 1 || ((flatTowards.magnitude < 2 && dist > 1) || targetBelow)))
+            if (dist > 1 || (flatTowards.magnitude < 2 && dist > 1) || targetBelow)
             {
                 t = 12.5f / thrust;
 
@@ -306,16 +305,15 @@ public class drone : MonoBehaviour
         rb.velocity += transform.up * Time.deltaTime * thrust * (blT + brT + flT + frT) / 4;
 
 
-        gyro = transform.up;
 
         altitude = transform.position.y;
 
         
         float f = 70;
-        frp.transform.Rotate(Vector3.up * frT * f);
-        flp.transform.Rotate(Vector3.up * flT * f);
-        brp.transform.Rotate(Vector3.up * brT * f);
-        blp.transform.Rotate(Vector3.up * blT * f);
+        frp.Rotate(Vector3.up * frT * f);
+        flp.Rotate(Vector3.up * flT * f);
+        brp.Rotate(Vector3.up * brT * f);
+        blp.Rotate(Vector3.up * blT * f);
 
 
 
