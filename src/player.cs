@@ -14,10 +14,10 @@ public class player : MonoBehaviour
     public float airDrag;
 
     /// <summary>
-    /// tg counts the colliders currently touching the player. Any count above zero counts as
+    /// contacts counts the colliders currently touching the player. Any count above zero counts as
     /// grounded, walls included.
     /// </summary>
-    int tg;
+    int contacts;
     float xrot;
 
     public GameObject bullet;
@@ -45,7 +45,7 @@ public class player : MonoBehaviour
         cam.localRotation = Quaternion.Euler(xrot, 0, 0);
         transform.Rotate(Vector3.up * mouseX);
 
-        if (tg > 0)
+        if (contacts > 0)
         {
             rb.drag = groundDrag;
             if (Input.GetKeyDown("space"))
@@ -104,7 +104,7 @@ public class player : MonoBehaviour
         if(toAdd.magnitude != 0)
         {
             toAdd.Normalize();
-            if(tg > 0)
+            if(contacts > 0)
             {
                 toAdd *= moveSpeed * Time.deltaTime;
             }
@@ -130,17 +130,17 @@ public class player : MonoBehaviour
 
 
     /// <summary>
-    /// A collision that starts with no matching exit would leave tg permanently above zero.
+    /// A collision that starts with no matching exit would leave contacts permanently above zero.
     /// </summary>
     private void OnCollisionEnter(Collision collision)
     {
-        tg += 1;
+        contacts += 1;
     }
 
 
     private void OnCollisionExit(Collision collision)
     {
-        tg -= 1;
+        contacts -= 1;
     }
 
 
