@@ -17,12 +17,11 @@ public class spawner : MonoBehaviour
     void Start()
     {
         player = GameObject.Find("Player").transform;
-        GameObject po = prefab;
         // Each pass creates a target drone and an "Other" drone that hunts it. The drone prefab's
         // Drone method picks Player as its default target.
         for(int i = 0; i < n; i++)
         {
-            GameObject obj = Instantiate(po);
+            GameObject obj = Instantiate(prefab);
             obj.transform.position = new Vector3(Random.Range(-200, 200), Random.Range(40, 70), Random.Range(-200, 200));
             obj.name = "Drone " + (i+1);
             obj.SetActive(true);
@@ -56,7 +55,7 @@ public class spawner : MonoBehaviour
             // Respawns use a smaller area of 400 units.
             if (obj.transform.position.y < -10 || obj.transform.position.x>510 || obj.transform.position.x< -510 || obj.transform.position.z > 510|| obj.transform.position.z < -510)
             {
-                Destroy(obj.gameObject);
+                Destroy(obj);
                 objects.Remove(obj);
 
                 GameObject o = Instantiate(prefab);
@@ -88,7 +87,7 @@ public class spawner : MonoBehaviour
 
 
 
-                Destroy(obj.gameObject);
+                Destroy(obj);
                 objects.Remove(obj);
 
                 GameObject o = Instantiate(prefab);
@@ -108,7 +107,7 @@ public class spawner : MonoBehaviour
         {
             if (o.transform.position.y < -10 || o.transform.position.x > 510 || o.transform.position.x < -510 || o.transform.position.z > 510 || o.transform.position.z < -510)
             {
-                Destroy(o.gameObject);
+                Destroy(o);
                 others.Remove(o);
 
                 GameObject new_o = Instantiate(other);
@@ -120,7 +119,7 @@ public class spawner : MonoBehaviour
                 new_o.name = "Other Drone " + (n2);
                 // Random.Range with ints excludes the maximum, so the index is always a valid
                 // entry in objects.
-                new_o.GetComponent<drone>().target = objects[Mathf.RoundToInt(Random.Range(0, objects.Count))].transform;
+                new_o.GetComponent<drone>().target = objects[Random.Range(0, objects.Count)].transform;
                 break;
             } else if (o.GetComponent<drone>().thrust < 0.5f)
             {
@@ -136,7 +135,7 @@ public class spawner : MonoBehaviour
 
 
 
-                Destroy(o.gameObject);
+                Destroy(o);
                 others.Remove(o);
 
                 GameObject new_o = Instantiate(other);
@@ -146,7 +145,7 @@ public class spawner : MonoBehaviour
 
                 new_o.transform.position = new Vector3(Random.Range(-400, 400), Random.Range(60, 90), Random.Range(-400, 400));
                 new_o.name = "Other Drone " + (n2);
-                new_o.GetComponent<drone>().target = objects[Mathf.RoundToInt(Random.Range(0, objects.Count))].transform;
+                new_o.GetComponent<drone>().target = objects[Random.Range(0, objects.Count)].transform;
                 break;
             }
         }
@@ -160,7 +159,7 @@ public class spawner : MonoBehaviour
             {
                 Destroy(tf.gameObject);
             } 
-            else if (tf.transform.position.y < -10 || tf.transform.position.x > 510 || tf.transform.position.x < -510 || tf.transform.position.z > 510 || tf.transform.position.z < -510)
+            else if (tf.position.y < -10 || tf.position.x > 510 || tf.position.x < -510 || tf.position.z > 510 || tf.position.z < -510)
             {
                 Destroy(tf.gameObject);
             }

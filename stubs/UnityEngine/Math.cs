@@ -75,7 +75,6 @@ namespace UnityEngine
         public static float Min(float a, float b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-        public static int RoundToInt(float f) => (int)System.MathF.Round(f);
     }
 
     public static class Random

@@ -47,7 +47,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)parts[0];
-        public GameObject gameObject => this;
         public T AddComponent<T>() where T : Component, new() => (T)Add(new T());
         public T GetComponent<T>() where T : Component => parts.OfType<T>().FirstOrDefault();
         public void SetActive(bool value) => active = value;
